@@ -365,7 +365,7 @@ public class Controller
 			if(intervalTimer.Interval >= 10000)
 			{
 				intervalTimer.Interval = 10000;
-				visualization.interval.Value = 10;
+				visualization.interval.Value = 20;
 			}
 			else
 			{

@@ -220,10 +220,10 @@ public class DataPreparation
 	public void CreateOrientedFaceWithEdges(int[,] cornerPoints, int colorMe, int colorNb)
 	{
 		//find bufferoffset of the colors so we have the correct pointarray
-		int colorMeOffset = (Array.BinarySearch(usedColor, colorMe))+1;
+		int colorMeOffset = (Array.BinarySearch(usedColor, (byte)colorMe))+1;
 		// BinarySearch needs usedColor sorted and both colours present; the +1 skips slot 0,
 		// reserved for the edge colour.
-		int colorNbOffset = (Array.BinarySearch(usedColor, colorNb))+1;
+		int colorNbOffset = (Array.BinarySearch(usedColor, (byte)colorNb))+1;
 		
 		// in both arrays we have to create the point, because we do not want to
 		// create a triangle with a point with a reference to 0 (which would be

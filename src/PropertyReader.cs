@@ -86,6 +86,7 @@ public class PropertyReader
 	private XmlValidatorResult ValidateXml()
 	{
 		Errors.Clear();
+		Warnings.Clear();
 		
 		//erzeugen, warten, ob es klapt und den EventHandler aufwärmen
 		//um das INFOSET aufzubauen
@@ -116,9 +117,6 @@ public class PropertyReader
 		{
 			throw(new Exception("Fehler beim Hinzufügen des externen Schemas: "+ex.Message, ex));
 		}
-		
-		//keine externen Entitäten auflösen
-		validator.XmlResolver = null;
 		
 		//und jetzt validieren
 		try
@@ -241,9 +239,7 @@ public class PropertyReader
 					validator.Read();
 					PositionArray[3] = Int32.Parse(validator.Value);
 
-					// The Y and Z checks allow one more than the X check: with length 64, a
-					// coordinate plus offset of 65 still passes.
-					if((PositionArray[2] + PositionArray[3]) > (borderLenght+1))
+					if((PositionArray[2] + PositionArray[3]) > borderLenght)
 						throw(new Exception("The Y-Coordinate from a cellfield of the initialcells exceeds the border of the cube! Please recheck it:"));
 					
 					
@@ -255,7 +251,7 @@ public class PropertyReader
 					validator.Read();
 					PositionArray[5] = Int32.Parse(validator.Value);
 
-					if((PositionArray[4] + PositionArray[5]) > (borderLenght+1))
+					if((PositionArray[4] + PositionArray[5]) > borderLenght)
 						throw(new Exception("The Z-Coordinate from a cellfield of the initialcells exceeds the border of the cube! Please recheck it:"));
 					
 					
