@@ -100,6 +100,7 @@ public class Visualization : Form
 		{
 			Controller.RequestOpenCa(dialog.FileName);
 		}
+		// Mono leaves the keyboard with no window once a dialog closes.
 		Focus();
 	}
 	
