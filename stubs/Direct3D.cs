@@ -70,22 +70,23 @@ namespace Microsoft.DirectX.Direct3D
 		}
 	}
 
-	public class VertexBuffer : IDisposable
+	/// <summary>A buffer keeps what SetData gives it.</summary>
+	public class Resource : IDisposable
 	{
 		public object Data;
 
-		public VertexBuffer(Type typeVertexType, int numVerts, Device device, Usage usage, VertexFormats vertexFormat, Pool pool) { }
 		public void SetData(object data, int lockAtOffset, LockFlags flags) { Data = data; }
 		public void Dispose() { Data = null; }
 	}
 
-	public class IndexBuffer : IDisposable
+	public class VertexBuffer : Resource
 	{
-		public object Data;
+		public VertexBuffer(Type typeVertexType, int numVerts, Device device, Usage usage, VertexFormats vertexFormat, Pool pool) { }
+	}
 
+	public class IndexBuffer : Resource
+	{
 		public IndexBuffer(Type typeIndexType, int numberIndices, Device device, Usage usage, Pool pool) { }
-		public void SetData(object data, int lockAtOffset, LockFlags flags) { Data = data; }
-		public void Dispose() { Data = null; }
 	}
 
 	public class Texture

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using Microsoft.DirectX;
 
 /// <summary>
 /// What the tests share: the program's folder as working directory, presets written from the
@@ -38,6 +39,16 @@ static class Helpers
 		visualization.SetRefs(renderer);
 		visualization.CreateGraphicsSample();
 		return visualization;
+	}
+
+	/// <summary>
+	/// Positive when the triangle a-b-c is clockwise seen from outside, away from the point:
+	/// (b - a) × (c - a), which Direct3D shows to a viewer it points to, against a - from.
+	/// </summary>
+	public static float Facing(Vector3 a, Vector3 b, Vector3 c, Vector3 from)
+	{
+		Vector3 u = b - a, v = c - a, w = a - from;
+		return (u.Y * v.Z - u.Z * v.Y) * w.X + (u.Z * v.X - u.X * v.Z) * w.Y + (u.X * v.Y - u.Y * v.X) * w.Z;
 	}
 
 	public static object Field(object owner, string name)

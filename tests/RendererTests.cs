@@ -38,11 +38,10 @@ public class RendererTests
 		Assert.Equal(36, room.Length);
 		for (int i = 0; i < room.Length; i += 3)
 		{
-			CustomVertex.PositionTextured a = room[i], b = room[i + 1], c = room[i + 2];
-			float nx = (b.Y - a.Y) * (c.Z - a.Z) - (b.Z - a.Z) * (c.Y - a.Y);
-			float ny = (b.Z - a.Z) * (c.X - a.X) - (b.X - a.X) * (c.Z - a.Z);
-			float nz = (b.X - a.X) * (c.Y - a.Y) - (b.Y - a.Y) * (c.X - a.X);
-			Assert.True(nx * a.X + ny * a.Y + nz * a.Z < 0);
+			Vector3[] corner = new Vector3[3];
+			for (int k = 0; k < 3; k++)
+				corner[k] = new Vector3(room[i + k].X, room[i + k].Y, room[i + k].Z);
+			Assert.True(Helpers.Facing(corner[0], corner[1], corner[2], Vector3.Empty) < 0);
 		}
 	}
 

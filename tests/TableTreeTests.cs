@@ -64,6 +64,11 @@ public class TableTreeTests
 		Assert.Null(frame.vertexBuffer);
 	}
 
+	private static Vector3 Position(CustomVertex.PositionColored vertex)
+	{
+		return new Vector3(vertex.X, vertex.Y, vertex.Z);
+	}
+
 	[Fact]
 	public void OutFacesFaceAwayFromTheirCellInItsColour()
 	{
@@ -77,11 +82,7 @@ public class TableTreeTests
 			for (int i = 0; i < indices.Length; i += 3)
 			{
 				CustomVertex.PositionColored a = vertices[indices[i]], b = vertices[indices[i + 1]], c = vertices[indices[i + 2]];
-				// Direct3D shows a triangle whose (b - a) × (c - a) points to the viewer.
-				float nx = (b.Y - a.Y) * (c.Z - a.Z) - (b.Z - a.Z) * (c.Y - a.Y);
-				float ny = (b.Z - a.Z) * (c.X - a.X) - (b.X - a.X) * (c.Z - a.Z);
-				float nz = (b.X - a.X) * (c.Y - a.Y) - (b.Y - a.Y) * (c.X - a.X);
-				float away = nx * ((a.X + b.X + c.X) / 3 - 1.5f) + ny * ((a.Y + b.Y + c.Y) / 3 - 1.5f) + nz * ((a.Z + b.Z + c.Z) / 3 - 1.5f);
+				float away = Helpers.Facing(Position(a), Position(b), Position(c), new Vector3(1.5f, 1.5f, 1.5f));
 				Assert.True(outside ? away > 0 : away < 0);
 				Assert.Equal((outside ? Color.Red : Color.LightSkyBlue).ToArgb(), a.Color);
 			}
