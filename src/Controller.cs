@@ -33,6 +33,7 @@ public class Controller
 	private static bool goCalculationThread = true;
 	private static bool goRenderThread = true;
 	private static bool goMouseThread = true;
+	private static bool playing = false;
 	private static double updateInterval = 2000;
 	private static string cellularAutomatName;
 	private static string cellularAutomatPath;
@@ -223,10 +224,14 @@ public class Controller
 	private static void ElapsedTimerEvent(object sender, ElapsedEventArgs arg)
 	{
 		// Stopping first keeps Elapsed from firing again while ShowNewFrame runs on the timer's
-		// pool thread, so the interval counts from when the frame was requested.
+		// pool thread, so the interval counts from when the frame was requested. It starts again
+		// only while playing, so a pause, step, reset or open during ShowNewFrame holds.
 		intervalTimer.Stop();
 		renderer.ShowNewFrame();
-		intervalTimer.Start();
+		lock(intervalTimer)
+		{
+			if(playing) intervalTimer.Start();
+		}
 	}
 	
 	/**
@@ -448,7 +453,11 @@ public class Controller
 	*/
 	public static void PauseCa()
 	{
-		intervalTimer.Stop();
+		lock(intervalTimer)
+		{
+			playing = false;
+			intervalTimer.Stop();
+		}
 	}
 	/**
 	* Resume from pause.
@@ -459,6 +468,7 @@ public class Controller
 		if(!requestResetCaFlag && !requestOpenCaFlag)
 		{
 			renderer.ShowNewFrame();
+			playing = true;
 			intervalTimer.Start();
 		}
 	}
@@ -470,7 +480,7 @@ public class Controller
 		if(!requestResetCaFlag && !requestOpenCaFlag)
 		{
 			// The timer is stopped first so exactly one frame is requested.
-			intervalTimer.Stop();
+			PauseCa();
 			renderer.ShowNewFrame();
 		}
 	}

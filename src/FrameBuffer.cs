@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
@@ -104,6 +105,8 @@ public class FrameBuffer
 		}
 	}
 
+	// Synchronized holds the lock(this) of EnqueueFrame and DequeueFrame for the whole clear.
+	[MethodImpl(MethodImplOptions.Synchronized)]
 	public void ClearBuffer()
 	{
 		for(int i = frameBufferCounter; i>0; i--)

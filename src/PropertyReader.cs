@@ -442,7 +442,7 @@ public class PropertyReader
 						referenceRule.AddNeibCondition2Rule(BordLeftBottonNeibState, byte.Parse(validator.Value));
 						neibDirections[8] = true;
 						neibDirections[0] = true;
-						neibDirections[5] = true;
+						neibDirections[3] = true;
 					}
 			
 					validator.Read();

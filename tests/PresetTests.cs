@@ -46,6 +46,9 @@ public class PresetTests
 		field[1, 1, 1] = 1;
 		Assert.False(((Rule)rules[0]).MatchedRule(field));
 		Assert.True(((Rule)rules[1]).MatchedRule(field));
+		// An edge asks for its place and its two faces: LeftBotton 8, Left 0 and Botton 3.
+		Assert.True(Read(Helpers.Preset("<BordLeftBottonNeibState/>", "<BordLeftBottonNeibState>1</BordLeftBottonNeibState>", countCondition, "")));
+		Assert.Equal(new[] { 0, 2, 3, 8 }, Enumerable.Range(0, 26).Where(i => mask[i]));
 	}
 
 	[Fact]

@@ -20,6 +20,7 @@ public class RunningProgram
 	public Visualization visualization;
 	public Renderer renderer;
 	public System.Timers.Timer timer;
+	public FrameBuffer frameBuffer;
 
 	public RunningProgram()
 	{
@@ -31,6 +32,7 @@ public class RunningProgram
 		visualization = (Visualization)Helpers.Field(typeof(Controller), "visualization");
 		renderer = (Renderer)Helpers.Field(typeof(Controller), "renderer");
 		timer = (System.Timers.Timer)Helpers.Field(typeof(Controller), "intervalTimer");
+		frameBuffer = (FrameBuffer)Helpers.Field(typeof(Controller), "frameBuffer");
 	}
 }
 
@@ -66,6 +68,13 @@ public class ProgramTests : IClassFixture<RunningProgram>
 	private int Shown()
 	{
 		return (int)Helpers.Field(renderer, (bool)Helpers.Field(renderer, "toggleCellularAutomat") ? "primCountCubesOut1" : "primCountCubesOut2");
+	}
+
+	/// <summary>C, once the calculation thread has queued the next frame.</summary>
+	private void Step()
+	{
+		Assert.True(Helpers.WaitFor(() => program.frameBuffer.frameBufferCounter > 0));
+		Key(Keys.C);
 	}
 
 	private void OpenShippedPreset()
@@ -107,7 +116,7 @@ public class ProgramTests : IClassFixture<RunningProgram>
 	public void Job03_StepPlayAndPause()
 	{
 		OpenShippedPreset();
-		Key(Keys.C);
+		Step();
 		Assert.True(Helpers.WaitFor(() => Shown() == 128));
 		Controller.SetUpdateIntervalGui(0);
 		Key(Keys.X);
@@ -125,7 +134,7 @@ public class ProgramTests : IClassFixture<RunningProgram>
 		Key(Keys.C);
 		Key(Keys.Y);
 		Assert.True(Helpers.WaitFor(() => !Controller.requestResetCaFlag && Shown() == 96));
-		Key(Keys.C);
+		Step();
 		Assert.True(Helpers.WaitFor(() => Shown() == 128));
 	}
 

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Drawing;
+using System.Threading.Tasks;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using Xunit;
@@ -108,6 +109,22 @@ public class TableTreeTests
 		}
 		Assert.False(tree.StartCycle());
 		Assert.Equal(2 * 340, Next().trianglesOut);
+	}
+
+	[Fact]
+	public void ClearingWaitsWhileAFrameIsTaken()
+	{
+		Open(4, new bool[26], new ArrayList(), Cell(1, 0, 0, 0), 0, 1);
+		Task clear;
+		// Held as DequeueFrame holds it on the timer's thread.
+		lock (frameBuffer)
+		{
+			clear = Task.Run(() => frameBuffer.ClearBuffer());
+			Assert.False(clear.Wait(300));
+			Assert.Equal(1, frameBuffer.frameBufferCounter);
+		}
+		Assert.True(clear.Wait(5000));
+		Assert.Equal(0, frameBuffer.frameBufferCounter);
 	}
 
 	[Fact]
