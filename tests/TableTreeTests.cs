@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Drawing;
-using System.Threading.Tasks;
+using System.Threading;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
 using Xunit;
@@ -115,15 +115,15 @@ public class TableTreeTests
 	public void ClearingWaitsWhileAFrameIsTaken()
 	{
 		Open(4, new bool[26], new ArrayList(), Cell(1, 0, 0, 0), 0, 1);
-		Task clear;
+		Thread clear = new Thread(frameBuffer.ClearBuffer);
 		// Held as DequeueFrame holds it on the timer's thread.
 		lock (frameBuffer)
 		{
-			clear = Task.Run(() => frameBuffer.ClearBuffer());
-			Assert.False(clear.Wait(300));
+			clear.Start();
+			Assert.False(clear.Join(300));
 			Assert.Equal(1, frameBuffer.frameBufferCounter);
 		}
-		Assert.True(clear.Wait(5000));
+		Assert.True(clear.Join(5000));
 		Assert.Equal(0, frameBuffer.frameBufferCounter);
 	}
 
