@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Microsoft.DirectX;
 using Microsoft.DirectX.Direct3D;
-using Microsoft.VisualC;
 
 
 public partial class Renderer
