@@ -7,7 +7,7 @@ public class Rule
 {
 	public Rule()
 	{
-		compareArrey.Initialize();
+		compareArray.Initialize();
 	}
 	
 	// property
@@ -28,7 +28,7 @@ public class Rule
 	}
 	
 	//vars
-	private byte[,,] compareArrey = new byte [3,3,3];
+	private byte[,,] compareArray = new byte [3,3,3];
 	private ArrayList conditions = new ArrayList();
 	private ArrayList counterConditions = new ArrayList();
 	
@@ -38,7 +38,7 @@ public class Rule
 	/// </summary>
 	public void AddNeibCondition2Rule(int[] neighbour, byte state)
 	{
-		compareArrey[neighbour[0],neighbour[1],neighbour[2]] = state;
+		compareArray[neighbour[0],neighbour[1],neighbour[2]] = state;
 		conditions.Add(neighbour);
 	}
 	
@@ -61,8 +61,8 @@ public class Rule
 		// test conditions
 		for(int i=0;i<conditions.Count; i++)
 		{
-			int[] temp = (int[])conditions[i];
-			if(compareArrey[temp[0],temp[1],temp[2]] != neigField[temp[0],temp[1],temp[2]])
+			int[] neighbour = (int[])conditions[i];
+			if(compareArray[neighbour[0],neighbour[1],neighbour[2]] != neigField[neighbour[0],neighbour[1],neighbour[2]])
 			{
 				return false;
 			}
@@ -76,15 +76,15 @@ public class Rule
 			// Any other value imposes no condition.
 			switch(cc.referenceComparator){
 				case 0: // smaller
-					if(CountNeibWhiteState(cc.countableState, cc.stateComparator, neigField) >= cc.referenceValue)
+					if(CountNeibWithState(cc.countableState, cc.stateComparator, neigField) >= cc.referenceValue)
 						return false;
 					break;
-				case 1: // taqual
-					if(CountNeibWhiteState(cc.countableState, cc.stateComparator, neigField) != cc.referenceValue)
+				case 1: // equal
+					if(CountNeibWithState(cc.countableState, cc.stateComparator, neigField) != cc.referenceValue)
 						return false;
 					break;
 				case 2: // bigger
-					if(CountNeibWhiteState(cc.countableState, cc.stateComparator, neigField) <= cc.referenceValue)
+					if(CountNeibWithState(cc.countableState, cc.stateComparator, neigField) <= cc.referenceValue)
 						return false;
 					break;
 			}
@@ -96,10 +96,10 @@ public class Rule
 	/// <summary>
 	/// Counts all 27 cells, the centre cell included. An unknown comparator returns 0.
 	/// </summary>
-	private int CountNeibWhiteState(byte state, int comparator, byte[,,] neigField) {
+	private int CountNeibWithState(byte state, int comparator, byte[,,] neigField) {
 		int returnValue = 0;
 		
-		// 0 for smaller, 1 for taqual, 2 for bigger
+		// 0 for smaller, 1 for equal, 2 for bigger
 		switch(comparator)
 		{
 			case(0):
