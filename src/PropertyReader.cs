@@ -144,7 +144,7 @@ public class PropertyReader
 	//Erzeugen der Regeln
 	//////////////////////////////////
 	
-	private XmlValidatorResult GnerateRules(out ArrayList initialStates, out ArrayList ruleset, ref bool[] neibDirections, ref string CAName, ref int borderLenght, ref ArrayList usedColor)
+	private XmlValidatorResult GenerateRules(out ArrayList initialStates, out ArrayList ruleset, ref bool[] neibDirections, ref string CAName, ref int borderLenght, ref ArrayList usedColor)
 	{
 		initialStates = new ArrayList();
 		ruleset = new ArrayList();
@@ -210,7 +210,7 @@ public class PropertyReader
 					while (validator.IsStartElement("CellState")==false) validator.Read();
 					
 					validator.Read();
-					this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+					this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 					byte CellState = Byte.Parse(validator.Value);
 					
 					// The layout is [0] X, [1] XOffset, [2] Y, [3] YOffset, [4] Z, [5] ZOffset.
@@ -277,7 +277,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(RightNeibState, byte.Parse(validator.Value));
 						
 						//nun sagen, welcher neibstate schon gesetzt ist 
@@ -290,7 +290,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(LeftNeibState, byte.Parse(validator.Value));
 						neibDirections[0] = true;
 					}
@@ -300,7 +300,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(BottonNeibState, byte.Parse(validator.Value));
 						neibDirections[3] = true;
 					}
@@ -310,7 +310,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(TopNeibState, byte.Parse(validator.Value));
 						neibDirections[2] = true;
 					}
@@ -320,7 +320,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(FrontNeibState, byte.Parse(validator.Value));
 						neibDirections[5] = true;
 					}
@@ -330,7 +330,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(BackNeibState, byte.Parse(validator.Value));
 						neibDirections[4] = true;
 					}
@@ -340,7 +340,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(BordBottonFrontNeibState, byte.Parse(validator.Value));
 						// An edge neighbour sets its own index (12 here) together with face flags
 						// (3 bottom, 5 front).
@@ -354,7 +354,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(BordBottonBackNeibState, byte.Parse(validator.Value));
 						neibDirections[13] = true;
 						neibDirections[3] = true;
@@ -366,7 +366,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(BordTopFrontNeibState, byte.Parse(validator.Value));
 						neibDirections[11] = true;
 						neibDirections[2] = true;
@@ -378,7 +378,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(BordTopBackNeibState, byte.Parse(validator.Value));
 						neibDirections[10] = true;
 						neibDirections[2] = true;
@@ -390,7 +390,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(BordLeftFrontNeibState, byte.Parse(validator.Value));
 						neibDirections[7] = true;
 						neibDirections[0] = true;
@@ -402,7 +402,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(BordLeftBackeNeibState, byte.Parse(validator.Value));
 						neibDirections[9] = true;
 						neibDirections[0] = true;
@@ -414,7 +414,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(BordRightFrontNeibState, byte.Parse(validator.Value));
 						neibDirections[15] = true;
 						neibDirections[1] = true;
@@ -426,7 +426,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(BordRightBackNeibState, byte.Parse(validator.Value));
 						neibDirections[17] = true;
 						neibDirections[1] = true;
@@ -438,7 +438,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(BordLeftBottonNeibState, byte.Parse(validator.Value));
 						neibDirections[8] = true;
 						neibDirections[0] = true;
@@ -450,7 +450,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(BordLeftTopNeibState, byte.Parse(validator.Value));
 						neibDirections[6] = true;
 						neibDirections[0] = true;
@@ -462,7 +462,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(BordRightBottonNeibState, byte.Parse(validator.Value));
 						neibDirections[16] = true;
 						neibDirections[1] = true;
@@ -474,7 +474,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(BordRightTopNeibState, byte.Parse(validator.Value));
 						neibDirections[14] = true;
 						neibDirections[1] = true;
@@ -486,7 +486,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(CornLeftBottonFrontNeibState, byte.Parse(validator.Value));
 						// A corner sets its own index plus three edge and three face flags; here
 						// that is 20, with edges 7, 8 and 12 and faces 0, 3 and 5.
@@ -504,7 +504,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(CornLeftBottonBackNeibState, byte.Parse(validator.Value));
 						neibDirections[21] = true;
 						neibDirections[8] = true;
@@ -520,7 +520,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(CornLeftTopFrontNeibState, byte.Parse(validator.Value));
 						neibDirections[19] = true;
 						neibDirections[6] = true;
@@ -536,7 +536,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(CornRightBottonBackNeibState, byte.Parse(validator.Value));
 						neibDirections[25] = true;
 						neibDirections[13] = true;
@@ -552,7 +552,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(CornLeftTopBackNeibState, byte.Parse(validator.Value));
 						neibDirections[18] = true;
 						neibDirections[6] = true;
@@ -568,7 +568,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(CornRightBottonFrontNeibState, byte.Parse(validator.Value));
 						neibDirections[24] = true;
 						neibDirections[12] = true;
@@ -584,7 +584,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(CornRightTopBackNeibState, byte.Parse(validator.Value));
 						neibDirections[22] = true;
 						neibDirections[10] = true;
@@ -600,7 +600,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(CornRightTopFrontNeibState, byte.Parse(validator.Value));
 						neibDirections[23] = true;
 						neibDirections[11] = true;
@@ -616,7 +616,7 @@ public class PropertyReader
 					if(!validator.IsEmptyElement)
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.AddNeibCondition2Rule(CurrentCell, byte.Parse(validator.Value));
 					}
 					
@@ -640,59 +640,59 @@ public class PropertyReader
 						// The comparison codes are 0 Smaller, 1 Equal and 2 Bigger. The values 3
 						// and 128 remain only if none of the three elements follows. This first
 						// value is a state byte and is recorded as a colour.
-						int CountNeighbourArg1 = 3;
-						byte CountNeighbourArg2 = 128;
+						int stateComparator = 3;
+						byte countableState = 128;
 						while(!validator.IsStartElement()) validator.Read();
 						if(validator.IsStartElement("Bigger"))
 						{
 							validator.Read();
-							CountNeighbourArg1 = 2;
-							this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
-							CountNeighbourArg2 = Byte.Parse(validator.Value);
+							stateComparator = 2;
+							this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
+							countableState = Byte.Parse(validator.Value);
 						}
 						if(validator.IsStartElement("Smaller"))
 						{
 							validator.Read();
-							CountNeighbourArg1 = 0;
-							this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
-							CountNeighbourArg2 = Byte.Parse(validator.Value);
+							stateComparator = 0;
+							this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
+							countableState = Byte.Parse(validator.Value);
 						}
 						if(validator.IsStartElement("Equal"))
 						{
 							validator.Read();
-							CountNeighbourArg1 = 1;
-							this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
-							CountNeighbourArg2 = Byte.Parse(validator.Value);
+							stateComparator = 1;
+							this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
+							countableState = Byte.Parse(validator.Value);
 						}
 						while(validator.IsStartElement("MatchIfResult")==false) validator.Read();
 						validator.Read();
 				
 						// The same codes apply to the result part. This value is an int and is not
 						// recorded as a colour.
-						int CountNeighbourResultArg1 = 3;
-						int CountNeighbourResultArg2 = 128;
+						int referenceComparator = 3;
+						int referenceValue = 128;
 						while(!validator.IsStartElement()) validator.Read();
 						if(validator.IsStartElement("Bigger"))
 						{
-							CountNeighbourResultArg1 = 2;
+							referenceComparator = 2;
 							validator.Read();
-							CountNeighbourResultArg2 = Int32.Parse(validator.Value);
+							referenceValue = Int32.Parse(validator.Value);
 						}
 						if(validator.IsStartElement("Smaller"))
 						{
-							CountNeighbourResultArg1 = 0;
+							referenceComparator = 0;
 							validator.Read();
-							CountNeighbourResultArg2 = Int32.Parse(validator.Value);
+							referenceValue = Int32.Parse(validator.Value);
 						}
 						if(validator.IsStartElement("Equal"))
 						{
-							CountNeighbourResultArg1 = 1;
+							referenceComparator = 1;
 							validator.Read();
-							CountNeighbourResultArg2 = Int32.Parse(validator.Value);
+							referenceValue = Int32.Parse(validator.Value);
 						}
 						// After storing, the reader moves on to the next start element, so the
 						// loop test sees either a further CountCondtion or the ReturnState.
-						referenceRule.AddCounterCondition2Rule(CountNeighbourArg1, CountNeighbourArg2, CountNeighbourResultArg1, CountNeighbourResultArg2);
+						referenceRule.AddCounterCondition2Rule(stateComparator, countableState, referenceComparator, referenceValue);
 						while(!validator.IsStartElement()) validator.Read();
 					}
 				
@@ -702,7 +702,7 @@ public class PropertyReader
 					if(validator.IsStartElement("ReturnState"))
 					{
 						validator.Read();
-						this.AddTOUsedCollor(Byte.Parse(validator.Value), ref usedColor);
+						this.AddToUsedColor(Byte.Parse(validator.Value), ref usedColor);
 						referenceRule.ReturnState = Byte.Parse(validator.Value);
 					
 						ruleset.Add(referenceRule);
@@ -734,7 +734,7 @@ public class PropertyReader
 	
 	
 	//HilfsMethode:
-	private void AddTOUsedCollor(byte color, ref ArrayList usedColor)
+	private void AddToUsedColor(byte color, ref ArrayList usedColor)
 	{
 		// ArrayList.Contains compares boxed values with Equals, so a byte matches only another
 		// byte of the same value, and each colour appears once.
@@ -769,7 +769,7 @@ public class PropertyReader
 				{
 					// The parse may already have filled the out lists and the ref values before
 					// failing, so callers should check the return value before using them.
-					result = GnerateRules(out initialStates, out ruleset, ref neibDirections, ref CAName, ref borderLenght, ref usedColor);
+					result = GenerateRules(out initialStates, out ruleset, ref neibDirections, ref CAName, ref borderLenght, ref usedColor);
 					switch(result)
 					{
 						case XmlValidatorResult.Valid:
