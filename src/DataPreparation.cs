@@ -394,16 +394,11 @@ public class DataPreparation
 						edgeIndexBuffer.SetData(edgeList.ToArray(typeof(int)), 0, LockFlags.None);
 					}
 					// create renderobject and enqueue it
-					int vertexListCount = vertexList.Count;
 					// Counts are primitives: three indices per triangle, two per edge line.
-					int triangleListCountIn = triangleListIn.Count/3;
-					int triangleListCountOut = triangleListOut.Count/3;
-					int edgeListCountOut = edgeList.Count/2;
-					
-					frameBuffer.EnqueueFrame(vertexListCount,
-						triangleListCountIn,
-						triangleListCountOut,
-						edgeListCountOut,
+					frameBuffer.EnqueueFrame(vertexList.Count,
+						triangleListIn.Count/3,
+						triangleListOut.Count/3,
+						edgeList.Count/2,
 						vertexBuffer,
 						triangleIndexBufferIn,
 						triangleIndexBufferOut,
