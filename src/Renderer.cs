@@ -94,7 +94,7 @@ public partial class Renderer
 	
 	//vars
 	//counter for save snapshots
-	private int frameCounter = 0;
+	private int snapshotCounter = 0;
     public GraphicsFont drawingFontSmall;
     
     public void InitializeEnvironment(){
@@ -304,9 +304,9 @@ public partial class Renderer
 		    Surface sur = visualization.device.GetBackBuffer(0,0,BackBufferType.Mono);
             // The counter only advances on snapshots, so files are named Screenshot0.jpg,
             // Screenshot1.jpg and so on, starting again from 0 for each Renderer.
-            SurfaceLoader.Save("Screenshots\\Screenshot" + frameCounter + ".jpg", ImageFileFormat.Jpg, sur);
+            SurfaceLoader.Save("Screenshots\\Screenshot" + snapshotCounter + ".jpg", ImageFileFormat.Jpg, sur);
 			sur.Dispose();
-			frameCounter++;
+			snapshotCounter++;
 			
 			//reset flag
 			takeSnapshot = false;
